@@ -64,6 +64,14 @@ namespace KNmMagsuServer
             return datos == null ? 0 : datos.Length;
         }
 
+        /// <summary>
+        /// Texto del primer item recibido; vacio cuando falta.
+        /// </summary>
+        private static string Primero(object[] datos)
+        {
+            return Cuenta(datos) > 0 ? Convert.ToString(datos[0]) : "";
+        }
+
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             Atender("AS_ApplyUpdates", ProviderName, Delta, MaxErrors, OwnerData);
@@ -106,14 +114,13 @@ namespace KNmMagsuServer
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             Registrar("ProgramLogin", (object)pDataIN);
-            object dato = Cuenta(pDataIN) > 0 ? pDataIN[0] : null;
-            if (dato == null || dato.ToString() == "")
+            if (Primero(pDataIN) == "")
             {
                 pDataOUT = new object[0];
                 pStError = "Falta el usuario en ProgramLogin";
                 return 1;
             }
-            usuario = dato.ToString();
+            usuario = Primero(pDataIN);
             pDataOUT = new object[] { usuario, OperationContext.Current.SessionId };
             pStError = "";
             return 0;
@@ -157,7 +164,7 @@ namespace KNmMagsuServer
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             Atender("EjecutarSQL", (object)pDataIN);
-            if (Cuenta(pDataIN) == 0 || pDataIN[0] == null || pDataIN[0].ToString() == "")
+            if (Primero(pDataIN) == "")
             {
                 pDataOUT = new object[0];
                 pStError = "La sentencia SQL esta vacia";

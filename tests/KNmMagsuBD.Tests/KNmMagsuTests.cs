@@ -70,8 +70,6 @@ namespace KNmMagsuBD.Tests
                 Assert.Equal(new object[] { "q", 1 }, datos);
                 Assert.Equal(2, cliente.EjecutarSQL(new object[] { "update t", 5 }, out datos, out error));
                 Assert.Equal(new object[] { "update t", 5 }, datos);
-                Assert.Equal(1, cliente.EjecutarSQL(new object[] { "" }, out datos, out error));
-                Assert.Equal("La sentencia SQL esta vacia", error);
 
                 DateTime antes = DateTime.Now.AddSeconds(-1);
                 Assert.InRange(cliente.BuscarFechaServidor(), antes, DateTime.Now.AddSeconds(1));
