@@ -92,19 +92,11 @@ namespace KNmMagsuBD
 
 
 
-            catch (System.TimeoutException ) {
-                // A timeout is retried the same way as a dropped connection. The update batch may
-                // already have been applied on the server before the timeout, so the retry can
-                // send it a second time.
-                InicializaServer();
-
-                object RetVal = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (RetVal == null)
-                    return DBNull.Value;
-                else
-
-                    return RetVal;
+            catch (System.TimeoutException ex) {
+                // The update batch may already have been applied on the server before the
+                // timeout, so it is not sent again: the timeout is reported with the inactivity
+                // message.
+                throw new COMException(ex.GetType().FullName + Message);
             }
 
             catch (Exception ex) {
@@ -674,20 +666,11 @@ namespace KNmMagsuBD
             }
 
 
-            catch (System.TimeoutException)
+            catch (System.TimeoutException ex)
             {
-                // A timeout is retried after reconnecting. Any statement that already ran on the
-                // server before the timeout runs a second time.
-                InicializaServer();
-
-                object[] pDataIN2 = (object[])pDataIN;
-
-                object[] pDataOUT2;
-
-                int RetVal = com.EjecutarSQL(pDataIN2, out  pDataOUT2, out pStError);
-                pDataOUT = pDataOUT2;
-
-                return RetVal;
+                // The statement may already have run on the server before the timeout, so it is
+                // not sent again: the timeout is reported with the inactivity message.
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
 
             catch (Exception ex)
@@ -705,11 +688,10 @@ namespace KNmMagsuBD
         {
             Set_Appserver(g_valueA, g_valueB);
             // Reconnect rule: rebuild the channel from the last endpoint values, then repeat the
-            // last program login with its saved input. A result of 1 is treated as a failed login
-            // and raised with the login's error text, so the caller's retry never runs. Because
-            // this goes through the public ProgramLogin, a dropped connection during the re-login
-            // comes back as 0 with the error text, not as an exception.
-            if (ProgramLogin(g_data_in,out g_data_out, out g_Txterror)== 1)
+            // last program login with its saved input. A result of 1, or a dropped connection
+            // during the re-login (which ProgramLogin returns as 0 with 0 in its data), is raised
+            // with the login's error text, so the caller's retry never runs.
+            if (ProgramLogin(g_data_in,out g_data_out, out g_Txterror)== 1 || g_data_out is int)
             {
                 throw new COMException(g_Txterror);
             }
@@ -727,9 +709,11 @@ namespace KNmMagsuBD
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // Replaces the channel reference without closing the previous one. A new channel means
+            // Aborts the previous channel, which also ends its server session. A new channel means
             // a new server session, because the contract requires sessions, so ProgramLogin must
             // be called again afterwards.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<ServiceReference.IKNmMagsuWCF>(valueA, valueB).Channel;
         }
 

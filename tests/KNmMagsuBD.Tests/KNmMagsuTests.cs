@@ -140,28 +140,17 @@ namespace KNmMagsuBD.Tests
         }
 
         [Fact]
-        public void SesionCaida_EjecutarSQLGetRecordsYApplyUpdatesEntranDeNuevoYReintentan()
+        public void SesionCaida_GetRecordsEntraDeNuevoYReintenta()
         {
             using (Servidor servidor = new Servidor())
             {
                 KNmMagsu cliente = servidor.Entrar("ana");
-                object datos;
-                string error;
-                servidor.Reiniciar();
-                Assert.Equal(1, cliente.EjecutarSQL(new object[] { "delete t" }, out datos, out error));
-                Assert.Contains("ana: EjecutarSQL([\"delete t\"])", servidor.Salida);
-
                 servidor.Reiniciar();
                 int registros;
                 object parametros = "x";
                 object propietario = null;
                 cliente.AS_GetRecords("dsp", 1, out registros, 0, "c", ref parametros, ref propietario);
                 Assert.Contains("ana: AS_GetRecords(\"dsp\", 1, 0, \"c\", [\"x\"], null)", servidor.Salida);
-
-                servidor.Reiniciar();
-                int errores;
-                cliente.AS_ApplyUpdates("dsp", new byte[] { 7 }, 0, out errores, ref propietario);
-                Assert.Contains("ana: AS_ApplyUpdates(\"dsp\", 07, 0, null)", servidor.Salida);
                 cliente.Dispose();
             }
         }
@@ -186,8 +175,11 @@ namespace KNmMagsuBD.Tests
                     c => c.BuscarPathProgramaArreglo(new object[] { "P01" }, "", "U", "ana", out datos),
                     c => c.GenerarRMT(new object[] { 1 }),
                     c => c.AsignaEmpresa(new object[] { "E1" }),
+                    // A timeout may come after the server applied the call: it is not sent again.
+                    c => { int errores; c.AS_ApplyUpdates("dsp", new byte[] { 7 }, 0, out errores, ref propietario); },
+                    c => { string texto; c.EjecutarSQL(new object[] { "delete t" }, out datos, out texto); },
                 };
-                // Mono's service holds about ten sessions at a time: the calls go in two rounds.
+                // Mono's service holds about ten sessions at a time: the calls go in rounds of six.
                 for (int primero = 0; primero < llamadas.Length; primero += 6)
                 {
                     int cuantos = Math.Min(6, llamadas.Length - primero);
@@ -222,9 +214,12 @@ namespace KNmMagsuBD.Tests
                 string error;
                 Assert.Equal(1, cliente.ProgramLogin(new object[] { "" }, out datos, out error));
                 servidor.Reiniciar();
-                COMException falla = Assert.Throws<COMException>(() => cliente.EjecutarSQL(new object[] { "delete t" }, out datos, out error));
+                int registros;
+                object parametros = "x";
+                object propietario = null;
+                COMException falla = Assert.Throws<COMException>(() => cliente.AS_GetRecords("dsp", 1, out registros, 0, "c", ref parametros, ref propietario));
                 Assert.Equal("Falta el usuario en ProgramLogin", falla.Message);
-                Assert.DoesNotContain("EjecutarSQL", servidor.Salida);
+                Assert.DoesNotContain("AS_GetRecords", servidor.Salida);
             }
         }
     }
