@@ -7,7 +7,7 @@ namespace KNmMagsuBD
     [ComVisible(true), Guid("55585CFE-E9C2-42C6-8B23-E48EB391D75B")]
     public interface IKNmMagsu
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         Int32 ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         Int32 Generic(object pDataIN, out object pDataOUT);
         System.DateTime BuscarFechaServidor();
@@ -38,8 +38,8 @@ namespace KNmMagsuBD
         private object g_data_out;
         private string g_Txterror;
 
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
 
         /// <summary>
         /// User-facing text sent in place of the exception message when a connection is lost or
@@ -686,7 +686,7 @@ namespace KNmMagsuBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             // Reconnect rule: rebuild the channel from the last endpoint values, then repeat the
             // last program login with its saved input. A result of 1, or a dropped connection
             // during the re-login (which ProgramLogin returns as 0 with 0 in its data), is raised
@@ -702,19 +702,19 @@ namespace KNmMagsuBD
         /// <summary>
         /// Asigna el appserver y crea el canal
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
             // The endpoint values are kept so InicializaServer can rebuild the channel with the
             // same settings.
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
 
             // Aborts the previous channel, which also ends its server session. A new channel means
             // a new server session, because the contract requires sessions, so ProgramLogin must
             // be called again afterwards.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<ServiceReference.IKNmMagsuWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<ServiceReference.IKNmMagsuWCF>(pStServidor, pStPuerto).Channel;
         }
 
         private void OnChannelFaulted(object sender, System.EventArgs e)

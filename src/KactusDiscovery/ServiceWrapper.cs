@@ -13,12 +13,12 @@ namespace KactusDiscovery
         public T Channel { get; private set; }
 
         /// <summary>
-        /// valueA es el nombre del servidor de aplicaciones y valueB su puerto.
+        /// Abre el canal a net.tcp://servidor:puerto/, el servidor de aplicaciones y su puerto.
         /// </summary>
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string puerto)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                                                              new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/"));
+                                                              new EndpointAddress("net.tcp://" + servidor + ":" + puerto + "/"));
             Channel = factory.CreateChannel();
         }
     }
