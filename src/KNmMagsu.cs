@@ -566,11 +566,9 @@ namespace KNmMagsuBD
         {
             try
             {
-                object[] pDataOUT2 = (object[])pDataIN;
+                object[] pDataIN2 = (object[])pDataIN;
 
-                int RetVal = com.GenerarRMT(pDataOUT2);
-               
-                return RetVal;
+                return com.GenerarRMT(pDataIN2);
             }
 
             catch (System.ServiceModel.FaultException ex)
@@ -599,9 +597,9 @@ namespace KNmMagsuBD
         {
             try
             {
-                object[] pDataOUT2 = (object[])pDataIN;
+                object[] pDataIN2 = (object[])pDataIN;
 
-                com.AsignaEmpresa(pDataOUT2);
+                com.AsignaEmpresa(pDataIN2);
 
                 
             }
