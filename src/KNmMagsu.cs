@@ -686,9 +686,9 @@ namespace KNmMagsuBD
         {
             Set_Appserver(g_servidor, g_puerto);
             // Rebuilds the channel from the last endpoint values, then repeats the last program
-            // login with its saved input. A result of 1, or a dropped connection
-            // during the re-login (which ProgramLogin returns as 0 with 0 in its data), is raised
-            // with the login's error text, so the caller's retry never runs.
+            // login with its saved input. A result of 1, or a dropped connection during the
+            // re-login (which ProgramLogin returns as 0 with 0 in its data), is raised with the
+            // login's error text, so the caller's retry never runs.
             if (ProgramLogin(g_data_in,out g_data_out, out g_Txterror)== 1 || g_data_out is int)
             {
                 throw new COMException(g_Txterror);
